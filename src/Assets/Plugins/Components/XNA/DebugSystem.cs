@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public struct DebugTextInfo
+{
+	public Rect rect;
+	public string text;
+	public Color color;
+}
