@@ -23,6 +23,7 @@ class ColorHSV
 
     public ColorHSV(Color color) 
     {
+        a = color.a;
         float min = Mathf.Min(Mathf.Min(color.r, color.g), color.b);
         float max = Mathf.Max(Mathf.Max(color.r, color.g), color.b);
 

@@ -33,6 +33,7 @@ public class WorldPopup : MonoBehaviour
 
         // Create the object
         WorldPopup wp = ObjectManager.Create(s_template, position, Quaternion.identity) as WorldPopup;
+        wp.gameObject.active = true;
         wp.Setup(font, fontSize, message, duration, scale);
         return wp;
     }
