@@ -31,7 +31,7 @@ public class GameTests
     internal static bool Playing(string sound)
     {
         AudioMixer mixer = (AudioMixer)Object.FindObjectOfType(typeof(AudioMixer));
-        return mixer.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == sound);
+        return mixer.gameObject.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == sound);
     }
 
     // The flying bullets of an actor, known by its colour

@@ -41,7 +41,7 @@ public class HelixToolsTests
     [Fact]
     public void AudioMixerPlaysTheNamedVoiceOnItsNextChannelAtNormalisedVolume()
     {
-        AudioSource[] channels = Mixer(Voice("Shot", 0.5f), Voice("Boom", 0.25f)).GetComponentsInChildren<AudioSource>();
+        AudioSource[] channels = Mixer(Voice("Shot", 0.5f), Voice("Boom", 0.25f)).gameObject.GetComponentsInChildren<AudioSource>();
         Assert.Equal(new[] { 1f, 1f, 0.5f, 0.5f }, channels.Select(c => c.volume));
 
         AudioMixer.PlaySound("Shot");
@@ -86,7 +86,7 @@ public class HelixToolsTests
         VoiceInfo shout = Voice("Shout", 1);
         shout.duckTime = 0.5f;
         shout.duckMusic = true;
-        AudioSource[] channels = Mixer(shout, Voice("Hum", 1)).GetComponentsInChildren<AudioSource>();
+        AudioSource[] channels = Mixer(shout, Voice("Hum", 1)).gameObject.GetComponentsInChildren<AudioSource>();
         AudioSource music = MusicMixer.GetInstance().audio;
 
         AudioMixer.PlaySound("Shout");

@@ -152,7 +152,7 @@ public class HostTests
         player.m_autoFire = false;
         Run("mouse 0 360", "frames 60");
         Assert.Empty(Flying(true));
-        Run("hold Mouse0", "frames 5");
+        Run("hold Mouse0", "frames 5", "release Mouse0");
         Assert.NotEmpty(Flying(true));
         Assert.All(Flying(true), b => Assert.True(b.Velocity.x < 0));
     }

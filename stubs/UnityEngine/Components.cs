@@ -22,7 +22,7 @@ namespace UnityEngine
             get
             {
                 if (!m_ownsMaterial && m_material != null)
-                    m_material = new Material { name = m_material.name, color = m_material.color };
+                    m_material = new Material { color = m_material.color };
                 m_ownsMaterial = true;
                 return m_material;
             }
@@ -47,8 +47,8 @@ namespace UnityEngine
         public Material material;
     }
 
-    public enum TextAlignment { Left, Center, Right }
-    public enum TextAnchor { UpperLeft, MiddleCenter }
+    public enum TextAlignment { Center }
+    public enum TextAnchor { MiddleCenter }
 
     public class TextMesh : Component
     {
@@ -85,9 +85,9 @@ namespace UnityEngine
     {
         internal static bool[,] s_ignored = new bool[32, 32];
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            s_ignored[layer1, layer2] = s_ignored[layer2, layer1] = ignore;
+            s_ignored[layer1, layer2] = s_ignored[layer2, layer1] = true;
         }
     }
 
