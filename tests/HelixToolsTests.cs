@@ -205,22 +205,52 @@ public class HelixToolsTests
         Assert.True(largest(10) > 0.3f);
     }
 
-    static Repulsor Repulsor(float x)
+    [Fact]
+    public void CameraShakeOffsetsTheCameraFromWhereItWasPlaced()
+    {
+        GameObject camera = new GameObject("Camera");
+        camera.transform.position = new Vector3(5, 30, 0);
+        camera.transform.rotation = Quaternion.Euler(90, 30, 0);
+        CameraShake shake = camera.AddComponent<CameraShake>();
+        shake.m_maxKicks = 1;
+        shake.m_frequency = 2;
+        shake.m_translateScale = 1;
+        shake.m_rotateScale = 10;
+        Frames(2);
+        Assert.Equal(5, camera.transform.position.x);
+        Assert.Equal(30, camera.transform.rotation.eulerAngles.y, 2);
+
+        CameraShake.Shake(1, 1);
+        Frames(2);
+        Assert.InRange(camera.transform.position.x, 4, 6);
+        Assert.NotEqual(5, camera.transform.position.x);
+        Assert.InRange(camera.transform.rotation.eulerAngles.y, 20, 40);
+    }
+
+    static Repulsor Repulsor(float x, float z = 0)
     {
         Repulsor repulsor = new GameObject("Repulsor").AddComponent<Repulsor>();
-        repulsor.transform.position = new Vector3(x, 0, 0);
+        repulsor.transform.position = new Vector3(x, 0, z);
         return repulsor;
     }
 
     [Fact]
     public void RepulsorsThatOverlapPushEachOtherApartAcrossGridCells()
     {
-        Repulsor left = Repulsor(4.6f), right = Repulsor(5.4f), far = Repulsor(-20);
+        Repulsor left = Repulsor(4.6f), right = Repulsor(5.4f), far = Repulsor(-20), corner = Repulsor(-60, -60);
+        Repulsor(-59.5f, -60);
         Engine.Frame();
+        Assert.True(corner.AggregateRepulsionVectors().x < 0);
 
         Assert.True(left.AggregateRepulsionVectors().x < 0);
         Assert.True(right.AggregateRepulsionVectors().x > 0);
         Assert.Equal(0, far.AggregateRepulsionVectors().magnitude);
+
+        // Pooled off and on again in the same cell, it joins the grid again
+        left.enabled = false;
+        left.enabled = true;
+        Engine.Frame();
+        Assert.True(right.AggregateRepulsionVectors().x > 0);
     }
 
     [Fact]

@@ -25,6 +25,8 @@ public class CameraShake : MonoBehaviour
     public float             m_testDuration;
 
     protected CameraKick[]   m_kicks;
+    protected float          m_restX;                   // The x position the kick is applied around
+    protected float          m_restYaw;                 // The yaw the kick is applied around
 
     static CameraShake      s_instance;                 // Static instance
 #endregion
@@ -35,6 +37,8 @@ public class CameraShake : MonoBehaviour
     {
         // Initialize the kicks
         m_kicks = new CameraKick[ m_maxKicks ];
+        m_restX   = transform.position.x;
+        m_restYaw = transform.rotation.eulerAngles.y;
     }
    
 
@@ -74,11 +78,11 @@ public class CameraShake : MonoBehaviour
         float camWave = Mathf.Sin(Time.time * 2.0f * Mathf.PI * m_frequency) * finalStrength;
 
         // ... translation...
-        transform.position = new Vector3(camWave * m_translateScale, transform.position.y, transform.position.z);
+        transform.position = new Vector3(m_restX + camWave * m_translateScale, transform.position.y, transform.position.z);
 
         // ... and rotation
         transform.rotation = Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, 
-                                                          camWave * m_rotateScale,
+                                                          m_restYaw + camWave * m_rotateScale,
                                                           transform.rotation.eulerAngles.z));
     }
 

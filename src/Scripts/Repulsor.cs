@@ -160,7 +160,7 @@ public class Repulsor : MonoBehaviour
                             0, s_graphCellsZ-1);
 
         // Is the repulsor still in the same cell?
-        if (x == m_currentGraphCellX && z == m_currentGraphCellZ)
+        if (m_currentGraphCell != null && x == m_currentGraphCellX && z == m_currentGraphCellZ)
         {
             return;
         }
