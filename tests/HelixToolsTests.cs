@@ -173,11 +173,11 @@ public class HelixToolsTests
         Assert.Equal(3, count("Bullet"));
     }
 
-    [Fact]
-    public void CameraShakeMovesAndTurnsTheCameraFadingOutAndTheZKeyShakesIt()
+    static CameraShake ShakingCamera(float x, float yaw)
     {
         GameObject camera = new GameObject("Camera");
-        camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+        camera.transform.position = new Vector3(x, 30, 0);
+        camera.transform.rotation = Quaternion.Euler(90, yaw, 0);
         CameraShake shake = camera.AddComponent<CameraShake>();
         shake.m_maxKicks = 2;
         shake.m_frequency = 2;
@@ -185,6 +185,14 @@ public class HelixToolsTests
         shake.m_rotateScale = 10;
         shake.m_testStrength = 1;
         shake.m_testDuration = 1;
+        return shake;
+    }
+
+    [Fact]
+    public void CameraShakeMovesAndTurnsTheCameraFadingOutAndTheZKeyShakesIt()
+    {
+        CameraShake shake = ShakingCamera(0, 0);
+        GameObject camera = shake.gameObject;
         Engine.Frame();
         System.Func<int, float> largest = frames => Enumerable.Range(0, frames).Max(i => { Engine.Frame(); return Mathf.Abs(camera.transform.position.x); });
 
@@ -208,14 +216,7 @@ public class HelixToolsTests
     [Fact]
     public void CameraShakeOffsetsTheCameraFromWhereItWasPlaced()
     {
-        GameObject camera = new GameObject("Camera");
-        camera.transform.position = new Vector3(5, 30, 0);
-        camera.transform.rotation = Quaternion.Euler(90, 30, 0);
-        CameraShake shake = camera.AddComponent<CameraShake>();
-        shake.m_maxKicks = 1;
-        shake.m_frequency = 2;
-        shake.m_translateScale = 1;
-        shake.m_rotateScale = 10;
+        GameObject camera = ShakingCamera(5, 30).gameObject;
         Frames(2);
         Assert.Equal(5, camera.transform.position.x);
         Assert.Equal(30, camera.transform.rotation.eulerAngles.y, 2);
