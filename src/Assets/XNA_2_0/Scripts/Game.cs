@@ -165,10 +165,10 @@ public class Game : MonoBehaviour
 		GUI.color = new Color(0.25f, 0.25f, 0.25f, 1.0f);
 		GUI.Box(new Rect(_margin, Screen.height - _margin - 16, 400, 16), string.Empty, m_guiSkin.GetStyle("healthbar-back"));
 		GUI.color = color;
-		float mu = m_player.GetHealthPercent();
-		if(mu > 0.0f)
+		float healthPercent = m_player.GetHealthPercent();
+		if(healthPercent > 0.0f)
 		{
-			GUI.Box(new Rect(_margin, Screen.height - _margin - 16, (int)(400 * mu), 16), string.Empty, m_guiSkin.GetStyle("healthbar-fill"));
+			GUI.Box(new Rect(_margin, Screen.height - _margin - 16, (int)(400 * healthPercent), 16), string.Empty, m_guiSkin.GetStyle("healthbar-fill"));
 		}
 		if(!m_player)
 		{
